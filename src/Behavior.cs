@@ -1,0 +1,10 @@
+using UnityEngine;
+using Enum;
+
+public class Behavior
+{
+	public Behavior()
+	{
+
+	}
+}
