@@ -387,10 +387,11 @@ public class Alliance : MonoBehaviour
         }
         else
         {
-            // With no target during a fight it restarts at once and keeps polling until a target
+            // With no target during a fight it waits a frame and restarts, polling until a target
             // is set.
             if(GameController.instance.gameState == Enum.Game.Fight)
             {
+                yield return null;
                 StartCoroutine(Attack());
             }
         }

@@ -43,7 +43,7 @@ public class BatchController : MonoBehaviour
     /// </summary>
     IEnumerator TouchUpdate()
     {
-        if (GameController.instance.gameState == GameController.GameState.Ready)
+        if (GameController.instance.gameState == Enum.Game.Wait)
         {
             foreach (Touch t in Input.touches)
             {

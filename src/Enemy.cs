@@ -390,10 +390,10 @@ public class Enemy : MonoBehaviour
         }
         else
         {
-            // With no target this restarts at once while fighting. There is no wait before the
-            // restart.
+            // With no target this waits a frame and restarts while fighting.
             if(GameController.instance.gameState == Enum.Game.Fight)
             {
+                yield return null;
                 StartCoroutine(Attack());
             }
         }

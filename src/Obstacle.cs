@@ -37,7 +37,7 @@ public class Obstacle : MonoBehaviour
     /// </summary>
     IEnumerator CheckStart()
     {
-        if(GameController.instance.gameState != Enum.Game.Ready)
+        if(GameController.instance.gameState != Enum.Game.Wait)
         {
             bc.enabled = true;
         }

@@ -117,9 +117,9 @@ public class StageController : MonoBehaviour
     // 이전 Stage에 따른 몬스터 생성 메소드
     public void MakePrevEnemy()
     {
-        // This has no % 45 wrap and needs CurrentStageNumber of at least 1; at stage 0 the index
-        // is -1 and throws.
-        Stages stages = UnitController.instance.stages[DataController.instance.CurrentStageNumber - 1];
+        // Wraps every 45 stages like MakeEnemy and needs CurrentStageNumber of at least 1; at stage
+        // 0 the index is -1 and throws.
+        Stages stages = UnitController.instance.stages[(DataController.instance.CurrentStageNumber - 1) % 45];
         // Stage에 따른 몬스터를 생성
         foreach (var item in stages.enemy)
         {
@@ -347,7 +347,7 @@ public class StageController : MonoBehaviour
     {
         // Saves only while the game is in progress, so quitting from the lobby or the end screen
         // never overwrites a save.
-        if (GameController.instance.gameState == GameController.GameState.INGAME)
+        if (GameController.instance.gameState == Enum.Game.Fight)
         {
             SaveCharacterData();
         }
