@@ -76,7 +76,7 @@ public static class Player
         {
             return true;
         }
-        int need = w[0] == "drag" ? 3 : w[0] == "show" || w[0] == "quit" ? 1 : 2;
+        int need = w[0] == "drag" ? 3 : w[0] == "wait" || w[0] == "tap" || w[0] == "click" || w[0] == "key" ? 2 : 1;
         if (w.Length < need)
         {
             Say("missing argument: " + line);
