@@ -4,7 +4,7 @@ using UnityEngine;
 using DG.Tweening;
 using my;
 /// <summary>
-/// Handles touch input while the game is Ready: buying units from "ui" icons, dragging "alliance"
+/// Handles touch input while the game is in Wait: buying units from "ui" icons, dragging "alliance"
 /// units, and snapping them to the nearest shadow spot or selling them.
 /// </summary>
 public class BatchController : MonoBehaviour

@@ -5,7 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// Pushes units that collide with it around the obstacle toward their target. The collider is
-/// enabled only outside the Ready state.
+/// enabled only outside the Wait state.
 /// </summary>
 public class Obstacle : MonoBehaviour
 {
