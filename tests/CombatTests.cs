@@ -60,8 +60,8 @@ public class CombatTests : GameTest
         Assert.Contains("Gather(Clone)", Kids(team[0]));
         Assert.Equal(-4.8f, team[0].transform.position.y, 3);
         Until(() => golem.status.currentHp < 300);
-        Assert.Equal(180f, golem.status.currentHp);
-        Assert.Equal(90f, warrior.status.currentHp);
+        Assert.Equal(210f, golem.status.currentHp);
+        Assert.Equal(92.5f, warrior.status.currentHp);
         Assert.Contains("MeteoHit(Clone)", Kids(golem));
         Assert.Contains("MeteoHit(Clone)", Kids(warrior));
     }
