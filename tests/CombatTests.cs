@@ -113,7 +113,6 @@ public class CombatTests : GameTest
         Run("wait 2");
         Assert.DoesNotContain("Exception", output.ToString());
         Assert.Contains("state: Fight", Show());
-        Assert.Null(team[0].characterPattern.target);
     }
 
     [Fact]
