@@ -17,7 +17,6 @@ namespace UnityEngine
         /// </summary>
         public static float timeScale = 1f;
         public static float deltaTime { get; internal set; }
-        public static float time { get { return (float)Host.time; } }
     }
 
     public enum TouchPhase
