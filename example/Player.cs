@@ -105,6 +105,10 @@ public static class Player
                         {
                             Touch(TouchPhase.Moved, a + (b - a) * (i / 10f));
                         }
+                        if (BatchController.instance != null && BatchController.instance.statusPopup.activeInHierarchy)
+                        {
+                            Say(StatusLine());
+                        }
                         Touch(TouchPhase.Ended, b);
                     }
                     break;
@@ -251,8 +255,7 @@ public static class Player
         }
         if (BatchController.instance.statusPopup.activeInHierarchy)
         {
-            StatusPopup status = BatchController.instance.statusPopup.GetComponent<StatusPopup>();
-            Say("popup: StatusPopup job " + status.job.text + " hp " + status.hp.text + " damage " + status.damage.text);
+            Say(StatusLine());
         }
         GameObject hint = StageController.instance.tutorialObject;
         if (hint != null)
@@ -260,7 +263,7 @@ public static class Player
             Say("hint: " + hint.GetComponent<Tutorial>().text.GetComponent<TextMesh>().text);
         }
         PortraitController portraits = PortraitController.instance;
-        Say("icons: " + List(portraits.portraits.Where(i => i.activeInHierarchy).Select(i => i.name + " " + Shade(i.GetComponent<SpriteRenderer>().color))));
+        Say("icons: " + List(portraits.portraits.Where(i => i.activeInHierarchy).Select(i => i.name + " " + Price(i) + " " + Shade(i.GetComponent<SpriteRenderer>().color))));
         if (portraits.newObject.activeInHierarchy)
         {
             Say("new: " + portraits.portraits.OrderBy(i => Vector2.Distance(i.transform.position, portraits.newObject.transform.position)).First().name);
@@ -285,6 +288,25 @@ public static class Player
         Say("objects: " + List(gc.objectPools.Where(p => p != null).SelectMany(p => p.ObjectList).Where(o => o != null && o.activeInHierarchy)
             .GroupBy(Name).Select(g => g.Count() > 1 ? g.Key + " x" + g.Count() : g.Key)));
         Say("bodies: " + Host.Objects.Count(o => o.name == "Body(Clone)"));
+    }
+
+    /// <summary>
+    /// The status popup as one line: job, hp, damage, the sword or splash sprite, the strong and weak icons.
+    /// </summary>
+    static string StatusLine()
+    {
+        StatusPopup status = BatchController.instance.statusPopup.GetComponent<StatusPopup>();
+        return "popup: StatusPopup job " + status.job.text + " hp " + status.hp.text + " damage " + status.damage.text
+            + " sword " + status.sword.sprite.name + " strong " + status.strong1.sprite.name + ", " + status.strong2.sprite.name
+            + " weak " + status.weak1.sprite.name + ", " + status.weak2.sprite.name;
+    }
+
+    /// <summary>
+    /// The price label under an icon: the slot's second child (the price holder) holds it.
+    /// </summary>
+    static string Price(GameObject icon)
+    {
+        return icon.transform.parent.GetChild(1).GetChild(0).GetComponent<TextMesh>().text;
     }
 
     static string Shade(Color c)

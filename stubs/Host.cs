@@ -413,6 +413,8 @@ namespace UnityEngine
             {
                 m.awoken = true;
                 Send(m, "Awake");
+                // Unity tells every script that the application is not paused as it initialises.
+                Send(m, "OnApplicationPause", false);
             }
             if (m.enabled && !m.enabledCalled && m.gameObject.activeInHierarchy && !m.destroyed)
             {

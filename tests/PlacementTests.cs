@@ -1,5 +1,4 @@
 using my;
-using UnityEngine;
 using Xunit;
 
 public class PlacementTests : GameTest
@@ -29,13 +28,9 @@ public class PlacementTests : GameTest
     public void DraggingAnIconBuysAndPlacesTheUnit()
     {
         Play();
-        Host.Touch(TouchPhase.Began, PortraitController.instance.portraits[0].transform.position);
-        Host.Step();
-        Host.Touch(TouchPhase.Moved, new Vector2(0.4f, -4.6f));
-        Host.Step();
-        Assert.Contains("popup: StatusPopup job WARRIOR hp 100 damage 10", Show());
-        Host.Touch(TouchPhase.Ended, new Vector2(0.4f, -4.6f));
-        Host.Step();
+        output.GetStringBuilder().Clear();
+        Run("drag Warrior 0.4,-4.6");
+        Assert.Contains("popup: StatusPopup job WARRIOR hp 100 damage 10 sword img_sword strong img_wizard, img_spearman weak img_archer, img_healer", output.ToString());
         Run("wait 1");
         string screen = Show();
         Assert.Equal(0, Coins);
@@ -43,7 +38,9 @@ public class PlacementTests : GameTest
         Assert.Contains("tiles: Tile7 img_tile_new", screen);
         Assert.DoesNotContain("StatusPopup", screen);
 
+        output.GetStringBuilder().Clear();
         Run("drag Warrior Tile6", "wait 1");
+        Assert.DoesNotContain("popup:", output.ToString());
         Assert.Equal(1, Units);
         Assert.Contains("tiles: Tile7 img_tile_new", Show());
     }

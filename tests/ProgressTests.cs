@@ -71,14 +71,14 @@ public class ProgressTests : GameTest
         Saved(6, Unit("Warrior", "Tile12", 100));
         Play();
         string screen = Show();
-        Assert.Contains("icons: Warrior white, Archer white, Wizard white, Giant black", screen);
+        Assert.Contains("icons: Warrior 50 white, Archer 60 white, Wizard 80 white, Giant 120 black", screen);
         Assert.Contains("new: Wizard", screen);
         Run("drag Wizard Tile7");
         screen = Show();
-        Assert.Contains("icons: Warrior grey, Archer grey, Wizard grey, Giant black", screen);
+        Assert.Contains("icons: Warrior 50 grey, Archer 60 grey, Wizard 80 grey, Giant 120 black", screen);
         Assert.DoesNotContain("new:", screen);
         Run("click GoToBackStage", "wait 1.2");
-        Assert.Contains("icons: Warrior white, Archer white, Wizard black", Show());
+        Assert.Contains("icons: Warrior 50 white, Archer 60 white, Wizard 80 black", Show());
     }
 
     [Fact]
