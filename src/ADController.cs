@@ -9,6 +9,7 @@ using my;
 public class ADController : MonoBehaviour
 {
     public static ADController instance;
+    bool interstitialLoaded;
 
     private void Awake()
     {
@@ -19,11 +20,12 @@ public class ADController : MonoBehaviour
 
     void OnInterstisialsLoaded()
     {
-		
+        interstitialLoaded = true;
     }
 
     void OnInterstisialsOpen()
     {
+        interstitialLoaded = false;
     }
 
     /// <summary>
@@ -76,7 +78,8 @@ public class ADController : MonoBehaviour
     /// <summary>
     /// Without a network, or after ad removal was bought, the scene change that
     /// OnInterstisialsClosed would make is done at once, with the same reset of adButtonClick and
-    /// timeScale.
+    /// timeScale. With no interstitial loaded yet, OnInterstisialsClosed runs at once and asks for
+    /// the next one.
     /// </summary>
     public void ShowAd()
     {
@@ -86,6 +89,10 @@ public class ADController : MonoBehaviour
             DataController.instance.adButtonClick = 0;
             Time.timeScale = 1;
             SceneManager.LoadScene("Game");
+        }
+        else if (!interstitialLoaded)
+        {
+            OnInterstisialsClosed();
         }
         else
         {
@@ -112,7 +119,7 @@ public class ADController : MonoBehaviour
             }
             else
             {
-                IronSource.Agent.setUserId("YOUR_IRONSOURCE_APP_KEY");
+                IronSource.Agent.setUserId(SystemInfo.deviceUniqueIdentifier);
                 IronSource.Agent.init("YOUR_IRONSOURCE_APP_KEY", IronSourceAdUnits.REWARDED_VIDEO);
                 IronSource.Agent.showRewardedVideo();
 

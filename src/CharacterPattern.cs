@@ -570,7 +570,7 @@ public class CharacterPattern : MonoBehaviour
 
             // The flag is cleared before the 5-second hold, so WitchPattern can start the next
             // MakeSkull while these skulls are still shown. That next call then skips, because
-            // skull1 is not null.
+            // skull1 is not null, and clears the flag for the one after it.
             duringSkull = false;
             yield return new WaitForSeconds(5f * GameController.instance.gameSpeed);
             // Only skull1 is checked. skull2 is assumed to have come out of the pool as well.
@@ -583,6 +583,10 @@ public class CharacterPattern : MonoBehaviour
                 skull2.transform.parent = GameController.instance.effectPools[7].transform;
                 skull2 = null;
             }        
+        }
+        else
+        {
+            duringSkull = false;
         }
     }
 

@@ -15,10 +15,9 @@ public class EndPopup : MonoBehaviour
 
     private void OnEnable()
     {
-        // Both texts show CurrentStageNumber + 1, so the "best" value always equals the current
-        // one.
+        // Both texts show 1-based stage numbers: the current stage and the stored best.
         currentScore.DOText((DataController.instance.CurrentStageNumber + 1).ToString(), 0.5f, true, ScrambleMode.Numerals);
-        bestScore.DOText((DataController.instance.CurrentStageNumber + 1).ToString(), 0.5f, true, ScrambleMode.Numerals);
+        bestScore.DOText((DataController.instance.BestStageNumber + 1).ToString(), 0.5f, true, ScrambleMode.Numerals);
     }
 
     public void Again()

@@ -264,17 +264,17 @@ public class GameController : MonoBehaviour
             if (!DataController.instance.UseNinja && alliance.status.job == "Ninja")
             {
                 DataController.instance.UseNinja = true;
-                GPGS.instance.UpdateAchievement("achievment5");
+                if (GPGS.instance != null) GPGS.instance.UpdateAchievement("achievment5");
             }
             if (!DataController.instance.UseGolem && alliance.status.job == "Golem")
             {
                 DataController.instance.UseGolem = true;
-                GPGS.instance.UpdateAchievement("achievment6");
+                if (GPGS.instance != null) GPGS.instance.UpdateAchievement("achievment6");
             }
             if (!DataController.instance.UseBBBoy && alliance.status.job == "BBBoy")
             {
                 DataController.instance.UseBBBoy = true;
-                GPGS.instance.UpdateAchievement("achievment7");
+                if (GPGS.instance != null) GPGS.instance.UpdateAchievement("achievment7");
             }
             // Each ally gets a copy of the enemy list as it stands at battle start. Enemies added
             // to the list later are not in this array.
@@ -578,7 +578,7 @@ public class GameController : MonoBehaviour
         // At least one prefab must exist under Resources/Units/Dead, or the index range is empty.
         for (int i = 0; i < 20; i++)
         {
-            Instantiate((GameObject)deadBodys[Random.Range(0, deadBodys.Length)], new Vector3(Random.Range(-5.89f, 5.89f), 13), new Quaternion(0, 0, 0, 0));
+            Instantiate((GameObject)deadBodys[Random.Range(0, deadBodys.Length)], new Vector3(Random.Range(-5.89f, 5.89f), 13), Quaternion.identity);
         }
 
         yield return null;

@@ -219,7 +219,7 @@ public class ObjectMove : MonoBehaviour
                     {
                         e.characterPattern.Attacked(damage);
                     }
-                    if (splashArrange > 0)
+                    if (splashArrange > 0 && job != "Healer")
                     {
                         SplashDamageEnemy();
                     }

@@ -29,7 +29,7 @@ public class Obstacle : MonoBehaviour
 
     void OnDisable()
     {
-        StopCoroutine(CheckStart());
+        StopAllCoroutines();
     }
 
     /// <summary>

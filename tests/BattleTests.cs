@@ -23,16 +23,17 @@ public class BattleTests : GameTest
         Assert.Contains("obstacle Tree at (3.00,0.00)\nobstacle Rock at (-1.50,0.50)\nobstacle Tree at (-4.00,-1.00)\nobjects", screen);
     }
 
-    /// A lost battle shows the score; Again reloads, the third time through the interstitial; Credit opens and closes; Home resets.
+    /// A lost battle shows the score and the stored best; Again reloads, the third time through the interstitial; Credit opens and closes; Home resets.
     [Fact]
     public void LossShowsScoreAndAgainRestarts()
     {
         Saved(4, Unit("Warrior", "Tile7", 5));
+        ObscuredPrefs.SetInt("BestStageNumber", 9);
         Play();
         for (int i = 1; i <= 3; i++)
         {
             Run("click Start", "wait 8");
-            Assert.Contains("popup: EndPopup score 5", Show());
+            Assert.Contains("popup: EndPopup score 5 best 10", Show());
             Run("click Again", "wait 3");
             Assert.Equal(i == 3, output.ToString().Contains("GoogleMobileAd: interstitial shown"));
             string screen = Show();

@@ -71,7 +71,8 @@ public class CombatTests : GameTest
     {
         Lay(42, Unit("Warrior", "Tile7", 50), Unit("Healer", "Tile12", 60), Unit("Bard", "Tile2", 80), Unit("Witch", "Tile6", 120));
         Alliance warrior = team[0], bard = team[2], witch = team[3];
-        warrior.status.movingSpeed = 0;
+        warrior.status.movingSpeed = witch.status.movingSpeed = 0;
+        Freeze();
         Run("click Start", "wait 2.7");
         Assert.Equal(60f, warrior.status.currentHp);
         Assert.Equal(15f, warrior.status.attack);
@@ -79,6 +80,8 @@ public class CombatTests : GameTest
         Assert.Equal(20f, witch.status.attack);
         Assert.Contains("HealEffect(Clone)", Kids(warrior));
         Assert.Contains("Buff(Clone)", Kids(warrior));
+        Assert.Equal(2, Kids(witch).Split(',').Count(n => n == "Skull(Clone)"));
+        Run("wait 7");
         Assert.Equal(2, Kids(witch).Split(',').Count(n => n == "Skull(Clone)"));
     }
 

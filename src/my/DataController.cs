@@ -56,21 +56,20 @@ namespace my
                     GPGS.instance.UpdateLeaderBoard("leaderboard", currentStageNumber + 1);
                 }
 
-                // These checks use GPGS.instance without the null check applied to the leaderboard
-                // call.
-                if(currentStageNumber + 1 == 11)
+                // The achievements take the same null check as the leaderboard call.
+                if(currentStageNumber + 1 == 11 && GPGS.instance != null)
                 {
                     GPGS.instance.UpdateAchievement("achievment1");
                 }
-                else if(currentStageNumber + 1 == 31)
+                else if(currentStageNumber + 1 == 31 && GPGS.instance != null)
                 {
                     GPGS.instance.UpdateAchievement("achievment2");
                 }
-                else if(currentStageNumber + 1 == 51)
+                else if(currentStageNumber + 1 == 51 && GPGS.instance != null)
                 {
                     GPGS.instance.UpdateAchievement("achievment3");
                 }
-                else if(currentStageNumber + 1 == 112)
+                else if(currentStageNumber + 1 == 112 && GPGS.instance != null)
                 {
                     GPGS.instance.UpdateAchievement("achievment4");
                 }
@@ -91,15 +90,15 @@ namespace my
                 ObscuredPrefs.SetInt("DefeatEnemy", defeatEnemy);
                 // Exact equality, so an achievement fires only when the count lands on 50, 100 or
                 // 500. A jump past one of these values skips it.
-                if(defeatEnemy == 50)
+                if(defeatEnemy == 50 && GPGS.instance != null)
                 {
                     GPGS.instance.UpdateAchievement("achievment8");
                 }
-                if (defeatEnemy == 100)
+                if (defeatEnemy == 100 && GPGS.instance != null)
                 {
                     GPGS.instance.UpdateAchievement("achievment9");
                 }
-                if (defeatEnemy == 500)
+                if (defeatEnemy == 500 && GPGS.instance != null)
                 {
                     GPGS.instance.UpdateAchievement("achievment10");
                 }
