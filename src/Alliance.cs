@@ -462,8 +462,8 @@ public class Alliance : MonoBehaviour
     bool already = false;
     void OnCollisionStay2D(Collision2D c)
     {
-        // Only in game state 0, and never against walls.
-        if(!c.gameObject.CompareTag("wall") && (int)GameController.instance.gameState == 0 && already == false)
+        // Only in the Wait state, and never against walls.
+        if(!c.gameObject.CompareTag("wall") && GameController.instance.gameState == Enum.Game.Wait && already == false)
         {
             already = true;
             if(characterPattern.currentShadow != null)
@@ -566,7 +566,7 @@ public class Alliance : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D c)
     {
-        if((int)GameController.instance.gameState == 0)
+        if(GameController.instance.gameState == Enum.Game.Wait)
         {
             if(c.gameObject.CompareTag("sell") || c.gameObject.CompareTag("delete"))
             {
@@ -579,7 +579,7 @@ public class Alliance : MonoBehaviour
     /// </summary>
     private void OnTriggerExit2D(Collider2D c)
     {
-        if((int)GameController.instance.gameState == 0)
+        if(GameController.instance.gameState == Enum.Game.Wait)
         {
             sell = false;
         }
