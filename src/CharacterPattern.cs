@@ -498,7 +498,7 @@ public class CharacterPattern : MonoBehaviour
 
     void MakeTomb()
     {
-       if(GameController.instance.objectPools[11].TryGetNextObject(this.transform.position, Quaternion.Euler(0, 0, 0), out tomb))
+       if(GameController.instance.objectPools[(int)Enum.Object.Tomb].TryGetNextObject(this.transform.position, Quaternion.Euler(0, 0, 0), out tomb))
         {
 
         }

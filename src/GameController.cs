@@ -334,7 +334,7 @@ public class GameController : MonoBehaviour
     /// </summary>
     IEnumerator WinLogic()
     {
-        foreach (GameObject obstacle in objectPools[7].ObjectList)
+        foreach (GameObject obstacle in objectPools[(int)Enum.Object.Ball].ObjectList)
         {
             obstacle.SetActive(false);
         }
@@ -370,7 +370,7 @@ public class GameController : MonoBehaviour
         // left in allianceUnitList, so at least one survivor must remain in the list.
         yield return null;
 
-        if (instance.objectPools[10].TryGetNextObject(transform.position, Quaternion.Euler(0, 0, 0), out win))
+        if (instance.objectPools[(int)Enum.Object.Win].TryGetNextObject(transform.position, Quaternion.Euler(0, 0, 0), out win))
         {
             win.transform.parent = UnitController.instance.allianceUnitList[0].transform;
             // The marker sits 0.8 units above that ally and moves with it because it is parented
@@ -387,8 +387,8 @@ public class GameController : MonoBehaviour
             Destroy(item.gameObject);
         }
 
-        // The flag comes from pool index 12, and the tween below scrolls it away.
-        instance.objectPools[12].TryGetNextObject(transform.position, Quaternion.Euler(0, 0, 0), out flag);
+        // The flag comes from the Flag pool, and the tween below scrolls it away.
+        instance.objectPools[(int)Enum.Object.Flag].TryGetNextObject(transform.position, Quaternion.Euler(0, 0, 0), out flag);
 
         yield return new WaitForSeconds(2.5f);
 
@@ -478,7 +478,7 @@ public class GameController : MonoBehaviour
             {
                 gameObject.GetComponent<Alliance>().spriteRenderer.sprite = gameObject.GetComponent<Alliance>().sprites[0];
             }
-            win.transform.parent = objectPools[10].transform;
+            win.transform.parent = objectPools[(int)Enum.Object.Win].transform;
             win.SetActive(false);
 
             Camera.main.transform.position = new Vector3(0.0f, 0.0f, -30.0f);
