@@ -171,7 +171,7 @@ public class StageController : MonoBehaviour
 
                 alliance.madeStage = item.madeStage;
 
-                Vector2 position = (Vector2)alliance.characterPattern.currentShadow.transform.position;
+                Vector2 position = alliance.characterPattern.currentShadow.transform.position;
 
                 // 로드일 때
                 if (!rewind)
@@ -241,7 +241,7 @@ public class StageController : MonoBehaviour
 
                 alliance.madeStage = item.madeStage;
 
-                Vector2 position = (Vector2)alliance.characterPattern.currentShadow.transform.position;
+                Vector2 position = alliance.characterPattern.currentShadow.transform.position;
 
                 // 로드일 때
                 if (!rewind)

@@ -34,14 +34,14 @@ public class UnitController : MonoBehaviour
     // 스테이지 정보를 담고 있는 JSON load
     private void LoadStageData()
     {
-        TextAsset textAsset = (TextAsset) Resources.Load("JsonData/Stage") as TextAsset;
+        TextAsset textAsset = Resources.Load("JsonData/Stage") as TextAsset;
         stages = JsonHelper.FromJson<Stages>(textAsset.text);
     }
 
     // 유닛 정보를 담고 있는 JSON load
     private void LoadUnitData()
     {
-        TextAsset textAsset = (TextAsset) Resources.Load("JsonData/Unit") as TextAsset;
+        TextAsset textAsset = Resources.Load("JsonData/Unit") as TextAsset;
         units = JsonHelper.FromJson<Unit>(textAsset.text);
     }
 
