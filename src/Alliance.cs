@@ -401,15 +401,12 @@ public class Alliance : MonoBehaviour
     {
         float v1Distance = Vector2.Distance(myPosition, v1.transform.position);
         float v2Distance = Vector2.Distance(myPosition, v2.transform.position);
-        int result = v1Distance.CompareTo(v2Distance);
-        return result;
+        return v1Distance.CompareTo(v2Distance);
     }
     int SortDistanceListNinja(GameObject v1, GameObject v2) //닌자 및 아처
     {
-        int result;
         // Reversed comparison, so the highest y comes first.
-        result = v2.transform.position.y.CompareTo(v1.transform.position.y);
-        return result;
+        return v2.transform.position.y.CompareTo(v1.transform.position.y);
     }
     //스플래시
 	void CalculateSplashDamage(GameObject target, Enemy enemyStatus)
@@ -447,12 +444,9 @@ public class Alliance : MonoBehaviour
 
     float CalculateDamage(Enemy e)
     {
-        string job1 = status.job;
-        string job2 = e.status.job;
-
         // Damage comes from Counter, using the attacker's and defender's jobs and this unit's
         // attack.
-        return characterPattern.Counter(job1, job2, status.attack);
+        return characterPattern.Counter(status.job, e.status.job, status.attack);
     }
 
     /// <summary>

@@ -996,8 +996,7 @@ public class CharacterPattern : MonoBehaviour
     /// </summary>
     public IEnumerator BuffedEffect(float t)
     {
-        float power = (originalPow) * 0.5f;
-        status.attack = originalPow + power;
+        status.attack = originalPow + originalPow * 0.5f;
 
         if (buff == null)
         {

@@ -121,8 +121,7 @@ public class Enemy : MonoBehaviour
     {
         float d1 = Vector2.Distance(myPosition, v1.transform.position);
         float d2 = Vector2.Distance(myPosition, v2.transform.position);
-        int ret = d1.CompareTo(d2);
-        return ret;
+        return d1.CompareTo(d2);
     }
 
     /// <summary>
@@ -130,9 +129,7 @@ public class Enemy : MonoBehaviour
     /// </summary>
     int SortDistanceListNinja(GameObject v1, GameObject v2)
     {
-        int ret;
-        ret = v2.transform.position.y.CompareTo(v1.transform.position.y);
-        return -ret;
+        return -v2.transform.position.y.CompareTo(v1.transform.position.y);
     }
 
     /// <summary>
@@ -442,10 +439,7 @@ public class Enemy : MonoBehaviour
     /// </summary>
     private float CalculateDamage(Alliance e)
     {
-        string s1 = status.job;
-        string s2 = e.status.job;
-        float damage = characterPattern.Counter(s1, s2, status.attack);
-        return damage;
+        return characterPattern.Counter(status.job, e.status.job, status.attack);
     }
 
     public void SetUnit(Unit unit)

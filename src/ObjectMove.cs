@@ -290,17 +290,11 @@ public class ObjectMove : MonoBehaviour
     float CalculateDamageAlliance(Alliance a)
     {
         Enemy e = this.my.GetComponent<Enemy>();
-        string s1 = e.status.job;
-        string s2 = a.status.job;
-        float ret = e.characterPattern.Counter(s1, s2, e.status.attack);
-        return ret;
+        return e.characterPattern.Counter(e.status.job, a.status.job, e.status.attack);
     }
     float CalculateDamageEnemy(Enemy e)
     {
         Alliance a = this.my.GetComponent<Alliance>();
-        string s1 = a.status.job;
-        string s2 = e.status.job;
-        float ret = a.characterPattern.Counter(s1, s2, a.status.attack);
-        return ret;
+        return a.characterPattern.Counter(a.status.job, e.status.job, a.status.attack);
     }
 }

@@ -30,16 +30,14 @@ public class StageSaveController : MonoBehaviour
  
             temp[0].enemy = new EnemyModel[enemy.transform.childCount];
 
-            int count = 0;
             for (int i = 0; i < temp[0].enemy.Length; i++)
             {
                 temp[0].enemy[i] = new EnemyModel();
-                temp[0].enemy[i].x = enemy.transform.GetChild(count).localPosition.x;
-                temp[0].enemy[i].y = enemy.transform.GetChild(count).localPosition.y;
+                temp[0].enemy[i].x = enemy.transform.GetChild(i).localPosition.x;
+                temp[0].enemy[i].y = enemy.transform.GetChild(i).localPosition.y;
                 // The child's name is saved as the job, so enemy children must be named exactly
                 // like an Enum.Job value.
-                temp[0].enemy[i].job = enemy.transform.GetChild(count).name;
-                count++;
+                temp[0].enemy[i].job = enemy.transform.GetChild(i).name;
             }
 
             // The file is deleted first because FileMode.CreateNew throws when the file already
@@ -69,14 +67,12 @@ public class StageSaveController : MonoBehaviour
             Map[] temp = new Map[1];
             temp[0] = new Map();
             temp[0].mapObject = new MapObjectModel[obstacle.transform.childCount];
-            int count = 0;
             for (int i = 0; i < temp[0].mapObject.Length; i++)
             {
                 temp[0].mapObject[i] = new MapObjectModel();
-                temp[0].mapObject[i].name = obstacle.transform.GetChild(count).name;
-                temp[0].mapObject[i].x = obstacle.transform.GetChild(count).localPosition.x;
-                temp[0].mapObject[i].y = obstacle.transform.GetChild(count).localPosition.y;
-                count++;
+                temp[0].mapObject[i].name = obstacle.transform.GetChild(i).name;
+                temp[0].mapObject[i].x = obstacle.transform.GetChild(i).localPosition.x;
+                temp[0].mapObject[i].y = obstacle.transform.GetChild(i).localPosition.y;
             }
             
             if (File.Exists("Assets/Resources/JsonData/TempMapData.json"))

@@ -65,8 +65,7 @@ public class UnitController : MonoBehaviour
     // 몬스터 생성 function
     public GameObject MakeEnemyUnit(string job)
     {
-        GameObject unit = null;
-        unit = Resources.Load("Units/Enemy/" + job) as GameObject;
+        GameObject unit = Resources.Load("Units/Enemy/" + job) as GameObject;
         // Unit stats are indexed by the enum value, so units must be stored in Enum.Job order.
         // SetUnit is called on the shared prefab, before it is instantiated.
         unit.GetComponent<Enemy>().SetUnit(units[(int) System.Enum.Parse(typeof(Enum.Job), job)]);
@@ -76,8 +75,7 @@ public class UnitController : MonoBehaviour
 	// 사용자의 유닛 생성 function
     public GameObject MakeAllianceUnit(Enum.Job job)
     {
-        GameObject unit = null;
-        unit = Resources.Load("Units/Alliance/" + job.ToString()) as GameObject;
+        GameObject unit = Resources.Load("Units/Alliance/" + job.ToString()) as GameObject;
         unit.GetComponent<Alliance>().SetUnit(units[(int) job]);
         return unit;
     }
