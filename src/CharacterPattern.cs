@@ -308,10 +308,10 @@ public class CharacterPattern : MonoBehaviour
             GameObject tempObj;
             if (GameController.instance.objectPools[(int)System.Enum.Parse(typeof(Enum.Object), this.status.objectPath)].TryGetNextObject(this.transform.position, Quaternion.Euler(0, 0, 0), out tempObj))
             {
-                ObjectMove tempSw = tempObj.GetComponent<ObjectMove>();
+                ObjectMove om = tempObj.GetComponent<ObjectMove>();
                 // The flight time is scaled by gameSpeed, the same way as the other delays in this
                 // class.
-                tempSw.Move(me, status.attackDelay * GameController.instance.gameSpeed);
+                om.Move(me, status.attackDelay * GameController.instance.gameSpeed);
             }
         }
         else
@@ -737,8 +737,8 @@ public class CharacterPattern : MonoBehaviour
                     GameObject tempObj;
                     if (status.arrange > 1 && GameController.instance.objectPools[(int)System.Enum.Parse(typeof(Enum.Object), this.status.objectPath)].TryGetNextObject(this.transform.position, Quaternion.Euler(0, 0, 0), out tempObj))
                     {
-                        ObjectMove tempSw = tempObj.GetComponent<ObjectMove>();
-                        tempSw.MoveHealer(me, target, status.attackDelay * GameController.instance.gameSpeed);
+                        ObjectMove om = tempObj.GetComponent<ObjectMove>();
+                        om.MoveHealer(me, target, status.attackDelay * GameController.instance.gameSpeed);
                     }
 
                     yield return new WaitForSeconds(status.attackDelay * GameController.instance.gameSpeed);
@@ -780,8 +780,8 @@ public class CharacterPattern : MonoBehaviour
                     GameObject tempObj;
                     if (status.arrange > 1 && GameController.instance.objectPools[(int)System.Enum.Parse(typeof(Enum.Object), this.status.objectPath)].TryGetNextObject(this.transform.position, Quaternion.Euler(0, 0, 0), out tempObj))
                     {
-                        ObjectMove tempSw = tempObj.GetComponent<ObjectMove>();
-                        tempSw.MoveHealer(me, target, status.attackDelay * GameController.instance.gameSpeed);
+                        ObjectMove om = tempObj.GetComponent<ObjectMove>();
+                        om.MoveHealer(me, target, status.attackDelay * GameController.instance.gameSpeed);
                     }
 
                     yield return new WaitForSeconds(status.attackDelay * GameController.instance.gameSpeed);

@@ -316,8 +316,8 @@ public class Enemy : MonoBehaviour
             // the wind-up.
             if (target != null)
             {
-                Alliance e = target.GetComponent<Alliance>();
-                if (e.characterPattern.state == Enum.UnitCase.Dead)
+                Alliance allianceStatus = target.GetComponent<Alliance>();
+                if (allianceStatus.characterPattern.state == Enum.UnitCase.Dead)
                 {
                     characterPattern.target = null;
                     if (characterPattern.state != Enum.UnitCase.Dead)
@@ -338,7 +338,7 @@ public class Enemy : MonoBehaviour
                     {
                         if (status.objectPath == "Meteo")
                         {
-                            StartCoroutine(CalculateSplashEnemy(e));
+                            StartCoroutine(CalculateSplashEnemy(allianceStatus));
                         }
                         else
                         {
@@ -354,10 +354,10 @@ public class Enemy : MonoBehaviour
                     }
                     else
                     {
-                        e.characterPattern.Attacked(CalculateDamage(e));
+                        allianceStatus.characterPattern.Attacked(CalculateDamage(allianceStatus));
                         if (status.splashArrange > 0.1f)
                         {
-                            CalculateSplashDamage(target, e);
+                            CalculateSplashDamage(target, allianceStatus);
                         }
                     }
                     // The 0.5s wind-up is taken out here, so a full cycle lasts attackDelay. For
@@ -400,11 +400,11 @@ public class Enemy : MonoBehaviour
     /// Gives full counter damage to every other target within splashArrange of the main target,
     /// measured from the target and not from the attacker.
     /// </summary>
-    private void CalculateSplashDamage(GameObject target, Alliance e)
+    private void CalculateSplashDamage(GameObject target, Alliance allianceStatus)
     {
         for (int i = 0; i < targetList.Length; i++)
         {
-            if (targetList[i] != null && targetList[i] != target && status.splashArrange >= Vector2.Distance(e.transform.position, targetList[i].transform.position))
+            if (targetList[i] != null && targetList[i] != target && status.splashArrange >= Vector2.Distance(allianceStatus.transform.position, targetList[i].transform.position))
             {
                 Alliance a = targetList[i].GetComponent<Alliance>();
                 if (a != null)
@@ -416,15 +416,15 @@ public class Enemy : MonoBehaviour
     }
 
     /// <summary>
-    /// Launches one meteor per target within splashArrange of e, spaced 0.3s apart scaled by
-    /// gameSpeed. It stops spawning when the pool runs dry.
+    /// Launches one meteor per target within splashArrange of the attacked ally, spaced 0.3s apart
+    /// scaled by gameSpeed. It stops spawning when the pool runs dry.
     /// </summary>
-    IEnumerator CalculateSplashEnemy(Alliance e)
+    IEnumerator CalculateSplashEnemy(Alliance allianceStatus)
     {
         for (int i = 0; i < targetList.Length; i++)
         {
             GameObject speMeteo;
-            if (targetList[i] != null && e != null && status.splashArrange >= Vector2.Distance(e.transform.position, targetList[i].transform.position)
+            if (targetList[i] != null && allianceStatus != null && status.splashArrange >= Vector2.Distance(allianceStatus.transform.position, targetList[i].transform.position)
                 && GameController.instance.objectPools[(int)System.Enum.Parse(typeof(Enum.Object), status.objectPath)].TryGetNextObject(this.transform.position, Quaternion.Euler(0f, 0f, 0f), out speMeteo))
             {
                 ObjectMove om = speMeteo.GetComponent<ObjectMove>();
@@ -437,9 +437,9 @@ public class Enemy : MonoBehaviour
     /// <summary>
     /// Damage is the attack value adjusted by Counter for the attacker and defender jobs.
     /// </summary>
-    private float CalculateDamage(Alliance e)
+    private float CalculateDamage(Alliance a)
     {
-        return characterPattern.Counter(status.job, e.status.job, status.attack);
+        return characterPattern.Counter(status.job, a.status.job, status.attack);
     }
 
     public void SetUnit(Unit unit)

@@ -74,10 +74,10 @@ public class StageController : MonoBehaviour
     {
         // Stage data wraps every 45 stages, so stage 46 reuses the layout of stage 1 (46 % 45 =
         // 1), while the stage number itself keeps rising.
-        int x = DataController.instance.CurrentStageNumber % 45;
+        int stageIndex = DataController.instance.CurrentStageNumber % 45;
         // The stages array must hold at least 45 entries, or any index from its length up to 44
         // throws.
-        Stages stages = UnitController.instance.stages[x];
+        Stages stages = UnitController.instance.stages[stageIndex];
         // The coin budget is set before the enemies spawn and uses the same % 45 index as the
         // layout.
         UpdateMoney();
